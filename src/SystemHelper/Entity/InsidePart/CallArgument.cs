@@ -107,11 +107,10 @@ namespace SystemHelper.Entity.InsidePart
         {
             get
             {
-                if (COS == 0) return 0;
-                // Divides the count of calls made by the count of connected calls, so the result
-                // can exceed 1; for example COA 10 and COS 4 gives 2.5. The guard returns 0 rather
-                // than dividing by zero.
-                return (float)COA / COS;
+                if (COA == 0) return 0;
+                // Connected calls over calls made, so the result stays within 0 to 1; for example
+                // COA 10 and COS 4 gives 0.4. The guard returns 0 rather than dividing by zero.
+                return (float)COS / COA;
             }
         }
         /// <summary>
@@ -155,15 +154,14 @@ namespace SystemHelper.Entity.InsidePart
         {
             get
             {
-                // The bounds are inclusive, so exactly 60 minutes (3600 s) formats as "0分钟0秒"
-                // because Minutes and Seconds are components that wrap at 60; likewise 24 hours
-                // exactly shows "0小时0分钟". Above 24 hours only days and hours are shown, so minutes
-                // and seconds are dropped.
-                if (SSTime.TotalMinutes <= 60)
+                // The bounds are exclusive, so exactly 60 minutes (3600 s) formats as "1小时0分钟"
+                // and exactly 24 hours as "1天0小时". From 24 hours on only days and hours are
+                // shown, so minutes and seconds are dropped.
+                if (SSTime.TotalMinutes < 60)
                 {
                     return string.Format("{0}分钟{1}秒", SSTime.Minutes, SSTime.Seconds);
                 }
-                if (SSTime.TotalHours <= 24)
+                if (SSTime.TotalHours < 24)
                 {
                     return string.Format("{0}小时{1}分钟", SSTime.Hours, SSTime.Minutes);
                 }
@@ -186,13 +184,13 @@ namespace SystemHelper.Entity.InsidePart
         {
             get
             {
-                // Same inclusive thresholds as SSTimeS: 3600 s gives "0分钟0秒" and 86400 s gives
-                // "0小时0分钟".
-                if (VSTime.TotalMinutes <= 60)
+                // Same exclusive thresholds as SSTimeS: 3600 s gives "1小时0分钟" and 86400 s gives
+                // "1天0小时".
+                if (VSTime.TotalMinutes < 60)
                 {
                     return string.Format("{0}分钟{1}秒", VSTime.Minutes, VSTime.Seconds);
                 }
-                if (VSTime.TotalHours <= 24)
+                if (VSTime.TotalHours < 24)
                 {
                     return string.Format("{0}小时{1}分钟", VSTime.Hours, VSTime.Minutes);
                 }
@@ -311,13 +309,13 @@ namespace SystemHelper.Entity.InsidePart
                 // null means no duration was recorded; it is displayed as null, not as zero.
                 if (!D.HasValue) return null;
                 TimeSpan time = TimeSpan.FromSeconds(D.Value);
-                // Same inclusive 60-minute and 24-hour boundaries as the statistics formatters;
-                // for example D = 3600 shows "0分钟0秒".
-                if (time.TotalMinutes <= 60)
+                // Same exclusive 60-minute and 24-hour boundaries as the statistics formatters;
+                // for example D = 3600 shows "1小时0分钟".
+                if (time.TotalMinutes < 60)
                 {
                     return string.Format("{0}分钟{1}秒", time.Minutes, time.Seconds);
                 }
-                if (time.TotalHours <= 24)
+                if (time.TotalHours < 24)
                 {
                     return string.Format("{0}小时{1}分钟", time.Hours, time.Minutes);
                 }
@@ -336,11 +334,11 @@ namespace SystemHelper.Entity.InsidePart
                 if (!B.HasValue) return null;
                 // Same formatting and boundary behaviour as DTime.
                 TimeSpan time = TimeSpan.FromSeconds(B.Value);
-                if (time.TotalMinutes <= 60)
+                if (time.TotalMinutes < 60)
                 {
                     return string.Format("{0}分钟{1}秒", time.Minutes, time.Seconds);
                 }
-                if (time.TotalHours <= 24)
+                if (time.TotalHours < 24)
                 {
                     return string.Format("{0}小时{1}分钟", time.Hours, time.Minutes);
                 }
