@@ -1,5 +1,4 @@
 using csipsdk;
-using EQ.UI.Utility;
 using Newtonsoft.Json;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
@@ -355,7 +354,7 @@ namespace SolteNix
                     // hashed password] together with the IsAdmin flag.
                     WClient WC = new WClient();
                     WC.Encoding = Encoding.UTF8;
-                    Global.ApiResult AR = JsonConvert.DeserializeObject<Global.ApiResult>(WC.DownloadString("http://203.0.113.10:81/api/Login"));
+                    Global.ApiResult AR = JsonConvert.DeserializeObject<Global.ApiResult>(WC.DownloadString(Properties.Settings.Default.ApiUrl + "Login"));
                     if (AR.ErrorCode != 0)
                     {
                         Dispatcher.Invoke(() =>
@@ -373,7 +372,7 @@ namespace SolteNix
                             NP[0],
                             Global.GetMD5Code(NP[1], "MD5:")
                         }));
-                    AR = JsonConvert.DeserializeObject<Global.ApiResult>(WC.UploadString(string.Format("{0}Login/AxbUserLogin?IsAdmin={1}", "http://203.0.113.10:81/api/", Global.IsAdmin), result));
+                    AR = JsonConvert.DeserializeObject<Global.ApiResult>(WC.UploadString(string.Format("{0}Login/AxbUserLogin?IsAdmin={1}", Properties.Settings.Default.ApiUrl, Global.IsAdmin), result));
                     if (AR.ErrorCode != 0)
                     {
                         Dispatcher.Invoke(() =>
@@ -478,7 +477,7 @@ namespace SolteNix
 
         private void MI_ViewOurSiteClick(object sender, RoutedEventArgs e)
         {
-            Process.Start("http://203.0.113.10:84");
+            Process.Start(Properties.Settings.Default.SiteUrl);
         }
         /// <summary>
         /// Hangs up only if C is in an active state, then disposes the SIP manager. SM is not set
@@ -1322,8 +1321,8 @@ namespace SolteNix
 
         /// <summary>
         /// Builds a text bar of Length circles followed by the percentage. CurPercent is a fraction
-        /// from 0 to 1. For example, Length 64 and 0.5 give WhiteCircleCount 32. Because the test
-        /// is &lt;=, that fills 33 circles and leaves 31 hollow, then appends " 50.0%".
+        /// from 0 to 1. For example, Length 64 and 0.5 give WhiteCircleCount 32, which fills 32
+        /// circles and leaves 32 hollow, then appends " 50.0%".
         /// </summary>
         private string GetProcessString(int Length, double CurPercent)
         {
@@ -1331,7 +1330,7 @@ namespace SolteNix
             StringBuilder SB = new StringBuilder();
             for (int i = 0; i < Length; i++)
             {
-                if (i <= WhiteCircleCount)
+                if (i < WhiteCircleCount)
                 {
                     SB.Append('●');
                 }

@@ -1,4 +1,3 @@
-using SolteNix.TCP;
 using SystemHelper.Entity.InsidePart;
 using System;
 using System.Windows;

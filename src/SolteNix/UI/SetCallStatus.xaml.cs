@@ -1,4 +1,3 @@
-using SolteNix.TCP;
 using System;
 using System.Threading.Tasks;
 using System.Windows;
