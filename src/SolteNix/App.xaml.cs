@@ -46,7 +46,7 @@ namespace SolteNix
         {
             new Thread(() =>
             {
-                string JSON = (new WebClient() { Encoding=System.Text.Encoding.UTF8 }).DownloadString("http://203.0.113.10:81/api/downloadfile/CheckRenraFenVersion");
+                string JSON = (new WebClient() { Encoding=System.Text.Encoding.UTF8 }).DownloadString(SolteNix.Properties.Settings.Default.ApiUrl + "downloadfile/CheckRenraFenVersion");
                 AppUpgradeInfo AUI = JsonConvert.DeserializeObject<AppUpgradeInfo>(JSON);
                 if (System.Reflection.Assembly.GetExecutingAssembly().GetName().Version < AUI.NewVersion)
                 {
@@ -54,7 +54,7 @@ namespace SolteNix
                     {
                         if (HandyControl.Controls.MessageBox.Show("有新的版本 " + AUI.NewVersionStr + " 可用，点击是将前往官网下载？", "新版本", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                         {
-                            Process.Start("http://203.0.113.10:84");
+                            Process.Start(SolteNix.Properties.Settings.Default.SiteUrl);
                             this.Shutdown();
                         }
                     }), DispatcherPriority.Normal);

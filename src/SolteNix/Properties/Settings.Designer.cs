@@ -9,5 +9,13 @@ namespace SolteNix.Properties
         private static Settings defaultInstance = (Settings)Synchronized(new Settings());
 
         public static Settings Default => defaultInstance;
+
+        [ApplicationScopedSetting]
+        [DefaultSettingValue("http://203.0.113.10:81/api/")]
+        public string ApiUrl => (string)this["ApiUrl"];
+
+        [ApplicationScopedSetting]
+        [DefaultSettingValue("http://203.0.113.10:84")]
+        public string SiteUrl => (string)this["SiteUrl"];
     }
 }

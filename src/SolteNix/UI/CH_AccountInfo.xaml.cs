@@ -81,14 +81,8 @@ namespace SolteNix.UI
                                 SP_AccountInfo_Axb.Visibility = Visibility.Collapsed;
                             });
                             if (Global.UP == null) return;
-                            Entity.LoginInfo LI = new Entity.LoginInfo()
-                            {
-                                A = Global.IsAdmin,
-                                U = Global.UP[0],
-                                P = Convert.ToBase64String(Encoding.UTF8.GetBytes(Global.UP[1])),
-                            };
                             //登陆SIP服务端
-                            Global.ApiResult ARL = Global.SendToSipServer<string>("Login/LoginWithoutCode", Global.AESEncrypt(JsonConvert.SerializeObject(LI)));
+                            Global.ApiResult ARL = Global.LoginSipServer();
                             if (ARL.ErrorCode != 0)
                             {
                                 this.Dispatcher.Invoke(() =>
