@@ -42,8 +42,11 @@ namespace csipsdk
 
         public event EventHandler<AccountStateEventArgs> AccountStateChange;
         public event EventHandler<CallStateEventArgs> CallStateChange;
+        // No call comes in and no media flows here, so these two are never raised.
+#pragma warning disable CS0067
         public event EventHandler<CallStateEventArgs> CallMediaStateChange;
         public event EventHandler<CallStateEventArgs> IncomingCall;
+#pragma warning restore CS0067
 
         public List<Account> Accounts { get; } = new List<Account>();
 
