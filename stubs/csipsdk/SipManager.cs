@@ -1,5 +1,7 @@
 // Stand-in for csipsdk's SipManager (the SIP stack can't be had here): only the members SolteNix
-// calls. Events are raised in order from one worker thread, as the real stack raises them from its own.
+// calls. An outgoing call's CALLING is raised inside makeCall, on the caller's thread, as the stack
+// raises it when it sends the INVITE. What would come from the network (the registration's answer,
+// DISCONNECTED) is raised in order from one worker thread, as the stack raises it from its own.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

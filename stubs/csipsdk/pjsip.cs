@@ -1,6 +1,7 @@
 // Stand-in for the pjsip types of the SIP stack (csipsdk and pjsip can't be had here): only the
 // members SolteNix calls. There is no network and no audio: registration always answers 200, and a
-// call stays CALLING until it is hung up.
+// call stays CALLING until it is hung up. CALLING is raised inside makeCall, on the caller's thread;
+// the registration's answer and DISCONNECTED come later, from SipManager's worker thread.
 using System;
 using System.Linq;
 using System.Threading;
@@ -102,7 +103,8 @@ namespace pjsip
         }
 
         /// <summary>
-        /// The call is held in CALLING until hangup or hangupAllCalls ends it.
+        /// Raises CALLING before it returns, as the stack does when it sends the INVITE. The call is
+        /// held in CALLING until hangup or hangupAllCalls ends it.
         /// </summary>
         public Call makeCall(string number)
         {
@@ -111,7 +113,7 @@ namespace pjsip
             {
                 Manager.Calls.Add(call.ID, call);
             }
-            Manager.Raise(() => Manager.OnCallState(call, pjsip_inv_state.PJSIP_INV_STATE_CALLING));
+            Manager.OnCallState(call, pjsip_inv_state.PJSIP_INV_STATE_CALLING);
             return call;
         }
     }
