@@ -26,8 +26,9 @@ namespace SystemHelper.Tests
             Assert.Equal(0, None.COARate);
             Assert.Equal(0, None.SSAvg);
 
-            ShowCallStatisticsInfo Day = new ShowCallStatisticsInfo { COA = 10, COS = 4, SS = 3600 };
+            ShowCallStatisticsInfo Day = new ShowCallStatisticsInfo { COA = 10, COS = 4, SS = 3600, VC = 4, VS = 1 };
             Assert.Equal(0.4f, Day.COARate);
+            Assert.Equal(0.25f, Day.VCRate);
             Assert.Equal(360f, Day.SSAvg);
             Assert.Equal("1小时0分钟", Day.SSTimeS);
         }

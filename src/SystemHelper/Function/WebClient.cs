@@ -56,7 +56,7 @@ namespace SystemHelper.Function
             if (request is HttpWebRequest)
             {
                 HttpWebRequest typeRequest = (HttpWebRequest) request;
-                Headers.Add("Accept-Encoding", "gzip");
+                typeRequest.Headers.Add("Accept-Encoding", "gzip");
                 typeRequest.CookieContainer = CookieContainer;
                 typeRequest.Timeout = this.TimeOut;
                 typeRequest.ReadWriteTimeout = this.TimeOut;

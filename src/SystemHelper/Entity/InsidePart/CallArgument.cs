@@ -120,10 +120,10 @@ namespace SystemHelper.Entity.InsidePart
         {
             get
             {
-                if (COA == 0) return 0;
-                // Video calls over all calls made; for example VC 3 and COA 12 gives 0.25. Zero
-                // COA returns 0 instead of NaN.
-                return (float)VC / COA;
+                if (VC == 0) return 0;
+                // Connected video calls over video calls made; for example VS 3 and VC 12 gives
+                // 0.25. Zero VC returns 0 instead of NaN.
+                return (float)VS / VC;
             }
         }
         /// <summary>
