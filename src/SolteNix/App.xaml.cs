@@ -46,19 +46,27 @@ namespace SolteNix
         {
             new Thread(() =>
             {
-                string JSON = (new WebClient() { Encoding=System.Text.Encoding.UTF8 }).DownloadString(SolteNix.Properties.Settings.Default.ApiUrl + "downloadfile/CheckRenraFenVersion");
-                AppUpgradeInfo AUI = JsonConvert.DeserializeObject<AppUpgradeInfo>(JSON);
-                if (System.Reflection.Assembly.GetExecutingAssembly().GetName().Version < AUI.NewVersion)
+                try
                 {
-                    Dispatcher.Invoke(new Action(() =>
+                    string JSON = (new WebClient() { Encoding=System.Text.Encoding.UTF8 }).DownloadString(SolteNix.Properties.Settings.Default.ApiUrl + "downloadfile/CheckRenraFenVersion");
+                    AppUpgradeInfo AUI = JsonConvert.DeserializeObject<AppUpgradeInfo>(JSON);
+                    if (System.Reflection.Assembly.GetExecutingAssembly().GetName().Version < AUI.NewVersion)
                     {
-                        if (HandyControl.Controls.MessageBox.Show("有新的版本 " + AUI.NewVersionStr + " 可用，点击是将前往官网下载？", "新版本", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+                        Dispatcher.Invoke(new Action(() =>
                         {
-                            Process.Start(SolteNix.Properties.Settings.Default.SiteUrl);
-                            this.Shutdown();
-                        }
-                    }), DispatcherPriority.Normal);
+                            if (HandyControl.Controls.MessageBox.Show("有新的版本 " + AUI.NewVersionStr + " 可用，点击是将前往官网下载？", "新版本", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+                            {
+                                Process.Start(SolteNix.Properties.Settings.Default.SiteUrl);
+                                this.Shutdown();
+                            }
+                        }), DispatcherPriority.Normal);
                     
+                    }
+                }
+                catch (Exception ex)
+                {
+                    // An unreachable update server must not end the program from this thread.
+                    Global.WriteLog("Application_Startup", ex);
                 }
             }).Start();
         }

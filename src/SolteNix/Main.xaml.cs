@@ -942,37 +942,32 @@ namespace SolteNix
                 ES.ShowDialog();
                 if (ES.IsStartRead)
                 {
-                    if (Workbook != null)
-                    {
-                        // The old workbook is closed before the new file is read, even if that
-                        // read then fails.
-                        Workbook.Close();
-                    }
                     // Position layout, as used below: [0] name column, [1] contact column, [2]
                     // number column, [3] status column, [4] first data row. All values are
                     // zero-based NPOI indexes.
                     int[] P = ES.Position;
-                    STA_COL = P[3];
                     new Thread(() =>
                     {
                         Dispatcher.Invoke(() =>
                         {
                             B_Status.Tag = "文件打开中...";
                         }, System.Windows.Threading.DispatcherPriority.Normal);
+                        IWorkbook NewWorkbook;
                         try
                         {
                             // FileShare.ReadWrite allows reading a file that another process also
                             // has open for writing.
-                            FileStream FS = System.IO.File.Open(FilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-                            if (FilePath.ToLower().EndsWith(".xls"))//97-03版本
+                            using (FileStream FS = System.IO.File.Open(FilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                             {
-                                Workbook = new HSSFWorkbook(FS);
+                                if (FilePath.ToLower().EndsWith(".xls"))//97-03版本
+                                {
+                                    NewWorkbook = new HSSFWorkbook(FS);
+                                }
+                                else
+                                {
+                                    NewWorkbook = new XSSFWorkbook(FS);//07版
+                                }
                             }
-                            else
-                            {
-                                Workbook = new XSSFWorkbook(FS);//07版
-                            }
-                            FS.Close();
                         }
                         catch (Exception ex)
                         {
@@ -998,6 +993,11 @@ namespace SolteNix
 
                             return;
                         }
+                        // The old workbook and status column stay in use until the new file has
+                        // loaded, so a failed open leaves them as they were.
+                        Workbook?.Close();
+                        Workbook = NewWorkbook;
+                        STA_COL = P[3];
                         this.FilePath = FilePath;
                         CIL = new List<CusInfo>();
                         Sheet = Workbook.GetSheetAt(0);
@@ -1074,9 +1074,10 @@ namespace SolteNix
                     B_Status.Tag = "正在保存";
                     // FileMode.Create truncates the original file and writes the whole workbook
                     // back, including every status cell changed in memory.
-                    FileStream FileStream = new FileStream(FilePath, FileMode.Create, FileAccess.Write, FileShare.Read);
-                    Workbook.Write(FileStream);
-                    FileStream.Close();
+                    using (FileStream FileStream = new FileStream(FilePath, FileMode.Create, FileAccess.Write, FileShare.Read))
+                    {
+                        Workbook.Write(FileStream);
+                    }
                     B_Status.Tag = "保存成功";
                 }
                 catch (Exception ex)
@@ -1155,7 +1156,11 @@ namespace SolteNix
                 }
                 else//云呼叫，通过选中下一个实现对象
                 {
-                    MoveToNext();
+                    // At the page end MoveToNext keeps CurCI, so nothing is dialled again.
+                    if (!MoveToNext())
+                    {
+                        return;
+                    }
                     Dispatcher.Invoke(() =>
                     {
                         TB_CallNumber.Text = CurCI.N;
@@ -1316,7 +1321,7 @@ namespace SolteNix
             MaxPageRow = int.Parse(MI.Tag.ToString());
             PB_PageButtons.PageRowCount = MaxPageRow;
             PB_PageButtons.InitButtons();
-            LV_SimpleCRM.DataContext = CIL.Take(MaxPageRow);
+            LV_SimpleCRM.DataContext = CIL?.Take(MaxPageRow);
         }
 
         /// <summary>

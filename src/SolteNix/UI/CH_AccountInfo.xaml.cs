@@ -80,7 +80,11 @@ namespace SolteNix.UI
                                 SP_AccountInfo_SIP.Visibility = Visibility.Visible;
                                 SP_AccountInfo_Axb.Visibility = Visibility.Collapsed;
                             });
-                            if (Global.UP == null) return;
+                            if (Global.UP == null)
+                            {
+                                this.Dispatcher.Invoke(() => LC_Loading.Visibility = Visibility.Collapsed);
+                                return;
+                            }
                             //登陆SIP服务端
                             Global.ApiResult ARL = Global.LoginSipServer();
                             if (ARL.ErrorCode != 0)
@@ -134,7 +138,11 @@ namespace SolteNix.UI
                 }
                 catch (Exception ex)
                 {
-                    HandyControl.Controls.MessageBox.Error(ex.Message, "加载账户信息失败");
+                    this.Dispatcher.Invoke(() =>
+                    {
+                        HandyControl.Controls.MessageBox.Error(ex.Message, "加载账户信息失败");
+                        LC_Loading.Visibility = Visibility.Collapsed;
+                    });
                 }
             });
         }

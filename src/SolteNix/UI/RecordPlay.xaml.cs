@@ -19,6 +19,7 @@ namespace SolteNix.UI
         ShowCallHistoryInfo SCHI;
         MediaPlayer player = new MediaPlayer();
         Timer T;
+        string TempFile;
 
         string TotalTime = "00:00";
         public RecordPlay(ShowCallHistoryInfo SCHI)
@@ -47,14 +48,14 @@ namespace SolteNix.UI
                 // The temp file keeps the extension taken from the URL after its last dot, so the
                 // player can tell the media type. For "a/b.mp3" this gives "mp3".
                 string Extension = SCHI.RP.Split('.').LastOrDefault();
-                String TempFile = Path.GetTempFileName() + "." + Extension;
+                TempFile = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + "." + Extension);
 
                 System.Net.WebClient webClient = new System.Net.WebClient();
                 webClient.DownloadFileCompleted += (object sender, System.ComponentModel.AsyncCompletedEventArgs e) =>
                 {
-                    // The completed event also fires when the download fails, so opening depends
-                    // only on the file existing.
-                    if (File.Exists(TempFile))
+                    // The completed event also fires when the download fails; a failure is shown
+                    // as a failed playback.
+                    if (e.Error == null && File.Exists(TempFile))
                     {
                         // MediaPlayer is owned by the UI thread, while the completion callback may
                         // run on another thread.
@@ -63,6 +64,10 @@ namespace SolteNix.UI
                             player.Open(new Uri(TempFile));
                             player.Play();
                         });
+                    }
+                    else
+                    {
+                        Dispatcher.Invoke(() => ME_Player_MediaFailed(player, EventArgs.Empty));
                     }
                 };
 
@@ -153,6 +158,10 @@ namespace SolteNix.UI
             T?.Dispose();
             player.Stop();
             player.Close();
+            if (TempFile != null)
+            {
+                File.Delete(TempFile);
+            }
         }
 
         private void S_TimeLine_DragCompleted(object sender, System.Windows.Controls.Primitives.DragCompletedEventArgs e)
